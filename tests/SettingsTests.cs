@@ -8,7 +8,7 @@ namespace selreBex.Tests
 {
     public class SettingsTests
     {
-        public static void WriteSettings(string strSettings)
+        internal static void WriteSettings(string strSettings)
         {
             // The path LoadSettings reads; in xunit's AppDomain under Mono the base has no trailing separator.
             string strFile = AppDomain.CurrentDomain.BaseDirectory + "draraTraSUNDLL.dta";
