@@ -71,8 +71,8 @@ namespace selreBex
 
                 strRequestURL = strRequestURL + "/index.php";
 
-                strRequestURL = strRequestURL + "?cust_id=" + strUser;
-                strRequestURL = strRequestURL + "&cust_pass=" + strPass;
+                strRequestURL = strRequestURL + "?cust_id=" + Uri.EscapeDataString(strUser);
+                strRequestURL = strRequestURL + "&cust_pass=" + Uri.EscapeDataString(strPass);
                 strRequestURL = strRequestURL + "&time=" + strNow;
                 strRequestURL = strRequestURL + "&size=" + intSize.ToString();
                 strRequestURL = strRequestURL + "&computer_name=" + strComputerName.Substring(0, Math.Min(50, strComputerName.Length));
@@ -120,8 +120,8 @@ namespace selreBex
 
                 strRequestURL = strRequestURL + "/soldout.php";
 
-                strRequestURL = strRequestURL + "?cust_id=" + strUser;
-                strRequestURL = strRequestURL + "&cust_pass=" + strPass;
+                strRequestURL = strRequestURL + "?cust_id=" + Uri.EscapeDataString(strUser);
+                strRequestURL = strRequestURL + "&cust_pass=" + Uri.EscapeDataString(strPass);
                 strRequestURL = strRequestURL + "&time=" + strNow;
 
                 intResult = MakeRequest(strRequestURL);
@@ -150,26 +150,28 @@ namespace selreBex
                 HttpWebResponse webresponse = null;
 
                 webrequest = WebRequest.Create(strRequestURL) as HttpWebRequest;
-                webresponse = webrequest.GetResponse() as HttpWebResponse; // Request sent and response received here
-                if (webresponse.StatusCode == HttpStatusCode.OK)
+                using (webresponse = webrequest.GetResponse() as HttpWebResponse) // Request sent and response received here
                 {
-                    sResponseReader = new StreamReader((webresponse.GetResponseStream()), enc);
-                    strResponse = sResponseReader.ReadToEnd();
-                    intReturnCode = Convert.ToInt32(strResponse);
-                    if (intReturnCode == -193)
+                    if (webresponse.StatusCode == HttpStatusCode.OK)
                     {
-                        MessageBox.Show("A previous license invoice has not been paid.");
+                        sResponseReader = new StreamReader((webresponse.GetResponseStream()), enc);
+                        strResponse = sResponseReader.ReadToEnd();
+                        intReturnCode = Convert.ToInt32(strResponse);
+                        if (intReturnCode == -193)
+                        {
+                            MessageBox.Show("A previous license invoice has not been paid.");
+                        }
+                        if (intReturnCode == -194)
+                        {
+                            MessageBox.Show("Customer account has expired.");
+                        }
                     }
-                    if (intReturnCode == -194)
+                    else
                     {
-                        MessageBox.Show("Customer account has expired.");
+                        intReturnCode = -204;
                     }
+                    webresponse.Close();
                 }
-                else
-                {
-                    intReturnCode = -204;
-                }
-                webresponse.Close();
             }
             catch (WebException wex)
             {
@@ -182,10 +184,12 @@ namespace selreBex
                 if (wex.Status == WebExceptionStatus.ProtocolError && wex.Response != null)
                 {
                     // 4XX Request Errors
-                    var resp = (HttpWebResponse)wex.Response;
-                    if ((int)resp.StatusCode < 499 && (int)resp.StatusCode >= 400)
+                    using (var resp = (HttpWebResponse)wex.Response)
                     {
-                        return (int)resp.StatusCode * -1;
+                        if ((int)resp.StatusCode < 499 && (int)resp.StatusCode >= 400)
+                        {
+                            return (int)resp.StatusCode * -1;
+                        }
                     }
                 }
             }

@@ -15,7 +15,7 @@ namespace selreBex.Tests
         public PinServiceFixture()
         {
             strAccounts = Path.GetTempFileName();
-            File.WriteAllText(strAccounts, "paying secret paid\n");
+            File.WriteAllText(strAccounts, "pay+ing se&cr#et paid\n");
             string strStub = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/pin_service.py"));
             ProcessStartInfo psi = new ProcessStartInfo("python3", "\"" + strStub + "\" 0 \"" + strAccounts + "\"");
             psi.UseShellExecute = false;
@@ -43,13 +43,13 @@ namespace selreBex.Tests
 
         private void WriteSettings(string strPass, string strRequestURL)
         {
-            SettingsTests.WriteSettings("[Settings]\nCust_ID=paying\nCust_Pass=" + strPass + "\nRequestURL=" + strRequestURL + "\n");
+            SettingsTests.WriteSettings("[Settings]\nCust_ID=pay+ing\nCust_Pass=" + strPass + "\nRequestURL=" + strRequestURL + "\n");
         }
 
         [Fact]
         public void VendGivesNewPinsThatSoldOutCounts()
         {
-            WriteSettings("secret", strURL);
+            WriteSettings("se&cr#et", strURL);
             int intSoldBefore = selreBex.RequestSoldOut();
 
             Assert.Equal(1, selreBex.check_SoldOut_Condition(1, 1, 5));
@@ -70,7 +70,7 @@ namespace selreBex.Tests
 
             Assert.Equal(-404, selreBex.MakeRequest(strURL + "/missing.php"));
 
-            WriteSettings("secret", "http://127.0.0.1:1");
+            WriteSettings("se&cr#et", "http://127.0.0.1:1");
             Assert.Equal(-225, selreBex.RequestPIN(5));
         }
     }
