@@ -99,8 +99,7 @@ namespace selreBex
 
             try
             {
-                DateTime now = DateTime.Now;
-                DateTime dtLastEntry = now.Date.AddDays(1).AddSeconds(-60);
+                DateTime dtLastEntry = DateTime.Now.Date.AddDays(1).AddSeconds(-60);
                 strNow = dtLastEntry.ToString("yyyy-MM-dd HH:mm:ss");
                 strUser = "";
                 strPass = "";
