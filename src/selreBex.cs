@@ -153,7 +153,7 @@ namespace selreBex
                 {
                     if (webresponse.StatusCode == HttpStatusCode.OK)
                     {
-                        sResponseReader = new StreamReader((webresponse.GetResponseStream()), enc);
+                        sResponseReader = new StreamReader(webresponse.GetResponseStream(), enc);
                         strResponse = sResponseReader.ReadToEnd();
                         intReturnCode = Convert.ToInt32(strResponse);
                         if (intReturnCode == -193)
